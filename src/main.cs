@@ -36,8 +36,8 @@ namespace OptiCoil {
         public int platingIdx {   // copper (annealed, hard-drawn), silver, aluminum (overhead)
             get { return _platingIdx; }
             set {
-                // Every index setter clamps into its table and refreshes the derived field; rho,
-                // mu, k, LD_max and testC keep their initial values until the setter runs.
+                // Every index setter clamps into its table and refreshes the derived field; the
+                // constructor runs the plating and coolant setters once for the defaults.
                 _platingIdx = clamp(value, conductivity.Length - 1);
                 rho = conductivity[_platingIdx];
                 mu = permeability[_platingIdx];
@@ -74,7 +74,7 @@ namespace OptiCoil {
         public double Tamb = 20;    // deg C
         double _freq = 1.0E6;
         /// <summary>
-        /// omega only follows freq through this setter; it stays 0 until freq is assigned.
+        /// omega follows freq through this setter, which the constructor also runs.
         /// </summary>
         public double freq { get { return _freq; } set { _freq = value; omega = _freq*Const.TwoPi; } } // angular frequency 2*pi
         public double omega = 0;
@@ -129,6 +129,9 @@ namespace OptiCoil {
         }
         public CoilInput() {
             makeE12list();
+            platingIdx = _platingIdx;
+            coolantIdx = _coolantIdx;
+            freq = _freq;
         }
     }
 
@@ -425,9 +428,9 @@ namespace OptiCoil {
                     break;
                 }
             }
-            double interpcol = (brutedata[idx_lo_x, idx_hi_y] - brutedata[idx_hi_x, idx_hi_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_hi_x, idx_hi_y];
+            double interpcol = (brutedata[idx_hi_x, idx_hi_y] - brutedata[idx_lo_x, idx_hi_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_hi_y];
             // do the rest
-            double interprow = (((brutedata[idx_lo_x, idx_lo_y] - brutedata[idx_hi_x, idx_lo_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_hi_x, idx_lo_y]) - interpcol) / (y_arr[idx_lo_y] - y_arr[idx_hi_y]) * (y - y_arr[idx_hi_y]) + interpcol;
+            double interprow = (((brutedata[idx_hi_x, idx_lo_y] - brutedata[idx_lo_x, idx_lo_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_lo_y]) - interpcol) / (y_arr[idx_lo_y] - y_arr[idx_hi_y]) * (y - y_arr[idx_hi_y]) + interpcol;
 
             // A y below 1 puts both y indices at 0, which gives 0/0 here; that case and any other
             // NaN fall back to phi = 1.
