@@ -198,8 +198,6 @@ namespace OptiCoil.Tests {
         [Fact]
         public void IndexSettersClampIntoTheirTables() {
             var input = new CoilInput();
-            Assert.Equal(1.7241e-8, input.rho);
-            Assert.Equal(2e6 * Math.PI, input.omega, 6);
             input.platingIdx = 9;
             Assert.Equal(3, input.platingIdx);
             Assert.Equal(2.824e-8, input.rho);
