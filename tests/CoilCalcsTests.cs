@@ -4,7 +4,6 @@ namespace OptiCoil.Tests {
     using Xunit;
 
     public class CoilCalcsTests {
-        const double mu0 = 4e-7 * Math.PI;
         readonly CoilCalcs calc = new CoilCalcs();
 
         // as the designer's window fills it
@@ -34,9 +33,9 @@ namespace OptiCoil.Tests {
             input.freq = 0;
             double D = 0.1, len = 0.1, pitch = 0.01;
             // Nagaoka's coefficient is 0.6884 at D/l = 1; Rosa's Km for 10 turns is 0.2664
-            double sheet = mu0 * Math.PI * 100 * D * D / (4 * len) * 0.6884;
+            double sheet = Const.mu0 * Math.PI * 100 * D * D / (4 * len) * 0.6884;
             double Ks = 1.25 - Math.Log(2 * pitch / input.wireDiam);
-            double expected = sheet - mu0 * D / 2 * 10 * (Ks + 0.2664);
+            double expected = sheet - Const.mu0 * D / 2 * 10 * (Ks + 0.2664);
             near(expected, calc.InductanceCalc(D, len, input), 2e-4);
 
             double wire = Math.Sqrt(Math.Pow(Math.PI * 10 * D, 2) + len * len);
@@ -48,7 +47,7 @@ namespace OptiCoil.Tests {
             var input = new CoilInput { turns = 1, wireDiam = 1e-3 };
             input.freq = 0;
             double R = 0.05, a = 0.5e-3;
-            near(mu0 * R * (Math.Log(8 * R / a) - 1.75), calc.InductanceCalc(2 * R, 0, input), 1e-3);
+            near(Const.mu0 * R * (Math.Log(8 * R / a) - 1.75), calc.InductanceCalc(2 * R, 0, input), 1e-3);
         }
 
         [Fact]
@@ -68,11 +67,11 @@ namespace OptiCoil.Tests {
             input.freq = 0;
             double Ldc = calc.InductanceCalc(D, len, input);
             Assert.False(double.IsNaN(Ldc));
-            // at high frequency the wire's internal inductance mu0/(8 pi) per metre drops to
-            // mu0*delta/(2 pi d)
-            double delta = Math.Sqrt(1.7241e-8 / (Math.PI * mu0 * 1e6));
+            // at high frequency the wire's internal inductance Const.mu0/(8 pi) per metre drops to
+            // Const.mu0*delta/(2 pi d)
+            double delta = Math.Sqrt(1.7241e-8 / (Math.PI * Const.mu0 * 1e6));
             double wire = 10 * Math.PI * D / Math.Cos(Math.Atan(len / 10 / (Math.PI * D)));
-            double expected = wire * (mu0 / (2 * Math.PI) * delta / input.wireDiam - mu0 / (8 * Math.PI));
+            double expected = wire * (Const.mu0 / (2 * Math.PI) * delta / input.wireDiam - Const.mu0 / (8 * Math.PI));
             near(expected, L1MHz - Ldc, 0.02);
         }
 
@@ -153,7 +152,7 @@ namespace OptiCoil.Tests {
             var input = new CoilInput { turns = 1, wireDiam = 1e-3, L_design = 3e-7 };
             double wl = Math.PI * 0.1, a = 0.5e-3, skin;
             double rac = calc.ACresistance(input, wl, 1.5, out skin);
-            double delta = Math.Sqrt(1.7241e-8 / (Math.PI * 0.99999044 * mu0 * 1e6));
+            double delta = Math.Sqrt(1.7241e-8 / (Math.PI * 0.99999044 * Const.mu0 * 1e6));
             double rdc = 1.7241e-8 * wl / (Math.PI * a * a);
             double z = a * a / (a * a - (a - delta) * (a - delta));
             near(delta, skin, 1e-9);
@@ -185,7 +184,7 @@ namespace OptiCoil.Tests {
 
         [Fact]
         public void GuessNInvertsTheSheetInductance() {
-            double L = mu0 * Math.PI * 100 * 0.01 / (4 * 0.1) * 0.6884;    // 10 turns, D = l = 0.1 m
+            double L = Const.mu0 * Math.PI * 100 * 0.01 / (4 * 0.1) * 0.6884;    // 10 turns, D = l = 0.1 m
             near(10, calc.guessN(L, 0.1, 1.0), 0.005);
         }
 
