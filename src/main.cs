@@ -56,7 +56,7 @@ namespace OptiCoil {
             get { return _insulationIdx; }
             set {
                 _insulationIdx = clamp(value, insulations.Length - 1);
-                insulationThickness = insulations[_insulationIdx]*1e-5; //0.0 mils, 10mils, 20mils, 30mils, 40mils, 50mils
+                insulationThickness = insulations[_insulationIdx]*2.54e-5; //0.0 mils, 10mils, 20mils, 30mils, 40mils, 50mils
             }
         }
         public double[] insulations = { 0, 10.0, 20.0, 30.0, 40.0, 50.0};
@@ -276,7 +276,7 @@ namespace OptiCoil {
             cmin.diam_min = L_seek;     // set to bottom calculated point
             cmin.length_min = len; 
             cmin.LD_min = len / L_seek;
-            cmin.psi_closewound = Math.Tan(len / L_seek);
+            cmin.psi_closewound = Math.Atan(cmin.LD_min / (Math.PI * input.turns));
 
             return cmin;
         }

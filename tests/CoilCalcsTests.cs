@@ -91,7 +91,7 @@ namespace OptiCoil.Tests {
             var input = designInput();
             var min = calc.findCoilMinima(input);
             Assert.True(min.LD_min > 0);
-            near(calc.lengthCloseWound(min.diam_min, 1e-3, 1e-4, 10), min.length_min, 1e-9);
+            near(calc.lengthCloseWound(min.diam_min, 1e-3, 2.54e-4, 10), min.length_min, 1e-9);
             near(min.length_min / min.diam_min, min.LD_min, 1e-12);
             near(input.L_design, calc.InductanceCalc(min.diam_min, min.length_min, input), 1e-5);
         }
@@ -203,6 +203,8 @@ namespace OptiCoil.Tests {
             Assert.Equal(1.00002212, input.mu);
             input.insulationIdx = -4;
             Assert.Equal(0, input.insulationThickness);
+            input.insulationIdx = 2;    // 20 mils
+            near(5.08e-4, input.insulationThickness, 1e-12);
             input.coolantIdx = 1;
             Assert.Equal(36.0, input.k);
             input.LDidx = 7;
