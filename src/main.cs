@@ -177,10 +177,10 @@ namespace OptiCoil {
             // -------------------------- outputs
             // L             henrys - inductance of obtained answer
 
-            double sg, Lk, Fs = 0, z, pitch, psi, length_un, L, H, tgh;
+            double sg, Lk, Fs = 0, z, pitch, psi, L, H, tgh;
 
             double circ = Math.PI * diam;
-            pitch = length_un = length / input.turns;
+            pitch = length / input.turns;
             psi = Math.Atan(pitch / circ);
 
             // A single turn is treated as a loop; the separation wire radius * e^-0.25 is the
@@ -456,8 +456,7 @@ namespace OptiCoil {
         }
         // -------------------------- Find the test frequency with a known capacitor & increment
         public double findTestResonance(CoilInput input, CoilResult res) {
-            double fT = 1 / (Const.TwoPi * Math.Sqrt(res.Lcalculated * input.testC));
-            return fT;
+            return 1 / (Const.TwoPi * Math.Sqrt(res.Lcalculated * input.testC));
         }
         // -------------------------- Find the test frequency with a known capacitor & increment
         public double findOffsetTestResonance(CoilInput input, CoilResult res) {
