@@ -235,7 +235,7 @@ namespace OptiCoil {
         public CoilMinDimensions findCoilMinima(CoilInput input) {
             // -------- Reasonable min and max defined for coils to check -----------------
             CoilMinDimensions cmin = new CoilMinDimensions();
-            double L1, L2, L3, L_seek;       // inductance
+            double L1, L2, L3, diam_seek;       // inductance, and the diameter sought
             int count = 0;
 
             // The search brackets between 1.1 wire diameters and 1 m, with close-wound length at
@@ -251,17 +251,17 @@ namespace OptiCoil {
                 // Secant step on inductance minus target: the next diameter is where the line
                 // through the two bracket points crosses zero, i.e. where the close-wound coil
                 // reaches L_design.
-                L_seek = Diam2 - L2 * (Diam2 - Diam1) / (L2 - L1);      // from Newton-Raphson
-                if (Double.IsNaN(L_seek)) break;
+                diam_seek = Diam2 - L2 * (Diam2 - Diam1) / (L2 - L1);      // from Newton-Raphson
+                if (Double.IsNaN(diam_seek)) break;
 
-                len = lengthCloseWound(L_seek, input.wireDiam, input.insulationThickness, input.turns);
-                L3 = InductanceCalc(L_seek, len, input) - input.L_design;
+                len = lengthCloseWound(diam_seek, input.wireDiam, input.insulationThickness, input.turns);
+                L3 = InductanceCalc(diam_seek, len, input) - input.L_design;
                 if (Math.Abs(L3) < 1E-12) break;
                 if (L1 * L2 > 0) {  // same sign - reassign top value
-                    Diam2 = L_seek;
+                    Diam2 = diam_seek;
                     L2 = L3;
                 } else {
-                    Diam1 = L_seek;
+                    Diam1 = diam_seek;
                     L1 = L3;
                 }
                 count++;
@@ -269,13 +269,13 @@ namespace OptiCoil {
 
             // A capped or NaN search returns LD_min = -1 with the other minima left at 0, so
             // callers must check LD_min before using them.
-            if (count == Const.max_iterations || Double.IsNaN(L_seek)) {
+            if (count == Const.max_iterations || Double.IsNaN(diam_seek)) {
                 cmin.LD_min = -1; 
                 return cmin;
             }
-            cmin.diam_min = L_seek;     // set to bottom calculated point
+            cmin.diam_min = diam_seek;     // set to bottom calculated point
             cmin.length_min = len; 
-            cmin.LD_min = len / L_seek;
+            cmin.LD_min = len / diam_seek;
             cmin.psi_closewound = Math.Atan(cmin.LD_min / (Math.PI * input.turns));
 
             return cmin;
@@ -417,20 +417,18 @@ namespace OptiCoil {
             }
             // row - find interpolated element, linear function
             int idx_lo_y = 0, idx_hi_y = 0;
-            // The y index names are swapped: idx_lo_y is the upper bracket and idx_hi_y the lower
-            // one.
             for (int p = 0; p < y_arr.Length; p++) {
                 if (y >= y_arr[p] && p < y_arr.Length - 1) {
                     continue;
                 } else {
-                    idx_lo_y = p;
-                    if (p > 0) idx_hi_y = p - 1;
+                    idx_hi_y = p;
+                    if (p > 0) idx_lo_y = p - 1;
                     break;
                 }
             }
-            double interpcol = (brutedata[idx_hi_x, idx_hi_y] - brutedata[idx_lo_x, idx_hi_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_hi_y];
+            double interpcol = (brutedata[idx_hi_x, idx_lo_y] - brutedata[idx_lo_x, idx_lo_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_lo_y];
             // do the rest
-            double interprow = (((brutedata[idx_hi_x, idx_lo_y] - brutedata[idx_lo_x, idx_lo_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_lo_y]) - interpcol) / (y_arr[idx_lo_y] - y_arr[idx_hi_y]) * (y - y_arr[idx_hi_y]) + interpcol;
+            double interprow = (((brutedata[idx_hi_x, idx_hi_y] - brutedata[idx_lo_x, idx_hi_y]) / (x_arr[idx_hi_x] - x_arr[idx_lo_x]) * (x - x_arr[idx_lo_x]) + brutedata[idx_lo_x, idx_hi_y]) - interpcol) / (y_arr[idx_hi_y] - y_arr[idx_lo_y]) * (y - y_arr[idx_lo_y]) + interpcol;
 
             // A y below 1 puts both y indices at 0, which gives 0/0 here; that case and any other
             // NaN fall back to phi = 1.
